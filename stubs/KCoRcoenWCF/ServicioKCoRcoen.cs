@@ -9,7 +9,8 @@ using KCoRcoenBD.ServiceReference;
 
 namespace KCoRcoenWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono solo devuelve al cliente el mensaje de un FaultException con IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServicioKCoRcoen : IKCoRcoenWCF
     {
         private static Dictionary<string, object> paquetes = new Dictionary<string, object>();
