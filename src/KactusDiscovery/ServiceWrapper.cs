@@ -10,7 +10,7 @@ namespace KactusDiscovery
         // valueA: nombre del servidor de aplicaciones, valueB: puerto TCP
         public ServiceWrapper(String valueA, String valueB)
         {
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
             EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
 
             channel = new ChannelFactory<T>(binding, direccion).CreateChannel();

@@ -21,7 +21,7 @@ namespace KCoRcoenWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServicioKCoRcoen));
-            host.AddServiceEndpoint(typeof(IKCoRcoenWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KCoRcoenWCF");
+            host.AddServiceEndpoint(typeof(IKCoRcoenWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KCoRcoenWCF");
             host.Open();
             return host;
         }
