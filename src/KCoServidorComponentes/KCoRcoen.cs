@@ -12,7 +12,7 @@ namespace KCoRcoenBD
     [ComVisible(true), Guid("D65A1957-EF37-4E1F-89C0-4D704EBF2595")]
     public interface IKCoRcoen
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -35,8 +35,8 @@ namespace KCoRcoenBD
         object g_data_out;
         String g_Txterror;
 
-        String g_valueA;
-        String g_valueB;
+        String g_Servidor;
+        String g_Puerto;
 
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -364,18 +364,18 @@ namespace KCoRcoenBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
 
-            com = (new ServiceWrapper<IKCoRcoenWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<IKCoRcoenWCF>(pStServidor, pStPuerto)).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

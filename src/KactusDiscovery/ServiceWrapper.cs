@@ -7,11 +7,10 @@ namespace KactusDiscovery
     {
         private T channel;
 
-        // valueA: nombre del servidor de aplicaciones, valueB: puerto TCP
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String servidor, String puerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
-            EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+            EndpointAddress direccion = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name.Substring(1));
 
             channel = new ChannelFactory<T>(binding, direccion).CreateChannel();
         }
