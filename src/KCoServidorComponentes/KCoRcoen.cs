@@ -45,7 +45,7 @@ namespace KCoRcoenBD
 
         }
 
-        #region Interface Midas.Iappserver
+        #region Interface Midas.IAppServer
 
 
 
@@ -432,7 +432,7 @@ namespace KCoRcoenBD
             {
                 object[] obOut;
 
-                int intValue = com.Generic((object[])arr, out obOut);
+                int intValue = com.Generic(arr, out obOut);
                 pDataOUT = obOut;
                 return intValue;
             }
